@@ -37,7 +37,7 @@ namespace MailChatControl
 
         private static string USER_OFFICE_BEIAN = CURRENT_SERVER + "index1_checkDomainUserAuth.action";
 
-        private static string USER_AUTH;
+        private static string USER_AUTH = CURRENT_SERVER + "common_appendEmail_getUserInfo4PCClient.action";
 
         private static string USER_EMAILS = CURRENT_SERVER + "index1_getAuthEmails.action";
         private static string USER_TOPICS = CURRENT_SERVER + "index1_auth_getTopics.action";
@@ -149,11 +149,11 @@ namespace MailChatControl
         private static string APP_CONFIG = CURRENT_SERVER + "index3_software/getConfig.action";
         private static string APP_LOG = CURRENT_SERVER + "index3_clientLog/saveClientLog.action";
 
-        private static string MAIL_HAS = "index1_appendEmail/getEmailBeian.action";
+        private static string MAIL_HAS = CURRENT_SERVER + "index1_appendEmail/getEmailBeian.action";
 
-        private static string OA_USER_CHECK = "common_sso_loginUserValidate.action";
-        private static string OA_HAS_BINDING = "index1_appendEmail/getBindingInfoFromOa.action";
-        private static string OA_CHECK_PARAMETER = "index1_appendEmail/getOaParameterName.action";
+        private static string OA_USER_CHECK = CURRENT_SERVER + "common_sso_loginUserValidate.action";
+        private static string OA_HAS_BINDING = CURRENT_SERVER + "index1_appendEmail/getBindingInfoFromOa.action";
+        private static string OA_CHECK_PARAMETER = CURRENT_SERVER + "index1_appendEmail/getOaParameterName.action";
 
         private static MCServer mInstance;
         private static object mInstanceLockObject = new object();
@@ -2995,6 +2995,7 @@ namespace MailChatControl
             {
                 msrrResult.Status = int.Parse(joResult["status"].ToString());
                 msrrResult.Message = joResult["d"].ToString();
+                msrrResult.ResultData = joResult["result"] as JObject;
             }
 
             return msrrResult;

@@ -5,9 +5,9 @@ namespace MailChatControl
     public class MessageCompareById : IEqualityComparer<MCMessage>
     {
         public bool Equals(MCMessage x, MCMessage y)
-        { return true; }
+        { return x.Id == y.Id; }
 
         public int GetHashCode(MCMessage obj)
-        { return 0; }
+        { return obj.Id == null ? 0 : obj.Id.GetHashCode(); }
     }
 }
