@@ -62,11 +62,11 @@ namespace MCServerStub
                     return Fail("没有此群组的邀请");
                 }
                 invitation.Remove();
-                JObject group = Group(r["gid"]);
-                if (group == null)
+                if (Group(r["gid"]) == null)
                 {
-                    ((JArray)Data["groups"]).Add(group = (JObject)invitation["group"]);
+                    ((JArray)Data["groups"]).Add(invitation["group"]);
                 }
+                JObject group = Group(r["gid"]);
                 AddMembers(group, new JArray(r.User["email"]));
                 return Ok(Touch(group));
             };
@@ -205,7 +205,7 @@ namespace MCServerStub
             {
                 JObject top = r.User["top"] as JObject ?? new JObject();
                 var chats = Visible(r.User).GroupBy(m => ChatKey(m, r.User))
-                    .Where(c => !Hidden(r.User, "deleted").Contains(c.Key) && c.Max(m => (long)m["time"]) > Long(r["time"]))
+                    .Where(c => !Hidden(r.User, "deleted").Any(d => (string)d == c.Key) && c.Max(m => (long)m["time"]) > Long(r["time"]))
                     .Select(c => new JObject
                     {
                         ["type"] = (int)c.First()["type"], ["rid"] = c.Key.Substring(2), ["top"] = (bool?)top[c.Key] ?? false,
@@ -215,7 +215,7 @@ namespace MCServerStub
             };
             mdicRoutes["index3_chat/changeChatStatus.action"] = r =>
             {
-                JObject top = (JObject)(r.User["top"] = r.User["top"] ?? new JObject());
+                JObject top = Ensure<JObject>(r.User, "top");
                 top[(r["chatType"] == "1" ? "3:" : "4:") + r["rid"]] = r["status"] == "1";
                 return Ok(null);
             };
@@ -321,7 +321,7 @@ namespace MCServerStub
 
         private static JArray Hidden(JObject user, string strKind)
         {
-            return (JArray)(user[strKind] = user[strKind] ?? new JArray());
+            return Ensure<JArray>(user, strKind);
         }
     }
 }

@@ -122,8 +122,7 @@ namespace MCServerStub
 
         private JObject Disk(Request r)
         {
-            JObject disks = (JObject)(Data["disks"] = Data["disks"] ?? new JObject());
-            return (JObject)(disks[r["email"]] = disks[r["email"]] ?? new JObject());
+            return Ensure<JObject>(Ensure<JObject>(Data, "disks"), r["email"]);
         }
 
         private JObject Entry(string strPath, bool isDir, long lonSize, string strMd5)

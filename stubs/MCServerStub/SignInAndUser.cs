@@ -61,7 +61,7 @@ namespace MCServerStub
 
             mdicRoutes["index1_auth_isNewDevice.action"] = r =>
             {
-                JArray devices = (JArray)(r.User["devices"] = r.User["devices"] ?? new JArray());
+                JArray devices = Ensure<JArray>(r.User, "devices");
                 bool isNew = !devices.Any(d => (string)d == r["deviceKey"]);
                 if (isNew)
                 {

@@ -39,11 +39,11 @@ namespace MCServerStub
             Data = JObject.Parse(File.ReadAllText(strDataFile ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
             foreach (string key in new[] { "groups", "notices", "appLogs", "appReports" })
             {
-                Data[key] = Data[key] ?? new JArray();
+                Ensure<JArray>(Data, key);
             }
             foreach (string key in new[] { "sessions", "requests", "operations", "histories", "files", "tokens" })
             {
-                Data[key] = Data[key] ?? new JObject();
+                Ensure<JObject>(Data, key);
             }
             RegisterSignIn();
             RegisterUser();
@@ -170,9 +170,9 @@ namespace MCServerStub
                         answer.Code, status, answer.ContentType, answer.Body.Length)));
                     Write(stream, answer.Body);
                 }
-                catch (IOException)
+                catch (Exception)
                 {
-                    // 客户端已断开
+                    // 客户端已断开，或服务已停止
                 }
             }
         }
@@ -341,6 +341,18 @@ namespace MCServerStub
         {
             return new[] { user }.Concat(user["mails"].Children<JObject>())
                 .FirstOrDefault(m => string.Equals((string)m["email"], strEmail, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// 取得 joObject[strKey]，没有时先放入一个空的
+        /// </summary>
+        private static T Ensure<T>(JObject joObject, string strKey) where T : JContainer, new()
+        {
+            if (joObject[strKey] == null || joObject[strKey].Type == JTokenType.Null)
+            {
+                joObject[strKey] = new T();
+            }
+            return (T)joObject[strKey];
         }
 
         private static JArray List(string strJson)
