@@ -41,12 +41,12 @@ namespace MCServerStub
                 }
                 return Ok(Touch(group));
             };
-            mdicRoutes[GROUP_PATH + "addMembers.action"] = r => GroupChange(r, g => AddMembers(g, List(r["addlist"])));
-            mdicRoutes[GROUP_PATH + "removeMembers.action"] = r => GroupChange(r, g =>
+            mdicRoutes[GROUP_PATH + "addMembers.action"] = r => GroupSet(r, g => AddMembers(g, List(r["addlist"])), true);
+            mdicRoutes[GROUP_PATH + "removeMembers.action"] = r => GroupSet(r, g =>
             {
                 HashSet<string> remove = new HashSet<string>(List(r["removelist"] ?? r["remove_list"]).Select(m => (string)m));
                 g["members"] = new JArray(g["members"].Where(m => !remove.Contains((string)m)));
-            });
+            }, true);
             mdicRoutes[GROUP_PATH + "getAsynOperationResult.action"] = r =>
             {
                 JToken operation = Data["operations"][r["checkIdentity"] ?? ""];
@@ -170,22 +170,10 @@ namespace MCServerStub
             return Data["invitations"].Children<JObject>().Where(i => (string)i["to"] == (string)user["email"]);
         }
 
-        private Answer GroupSet(Request r, Action<JObject> change)
-        {
-            JObject group = Group(r["gid"]);
-            if (group == null)
-            {
-                return Fail("群组不存在");
-            }
-            change(group);
-            Touch(group);
-            return Ok(null);
-        }
-
         /// <summary>
-        /// 修改群成员，返回检查ID（getAsynOperationResult）
+        /// 修改群组；blnCheck 时记下修改后的成员，返回检查ID（getAsynOperationResult）
         /// </summary>
-        private Answer GroupChange(Request r, Action<JObject> change)
+        private Answer GroupSet(Request r, Action<JObject> change, bool blnCheck = false)
         {
             JObject group = Group(r["gid"]);
             if (group == null)
@@ -194,6 +182,10 @@ namespace MCServerStub
             }
             change(group);
             Touch(group);
+            if (!blnCheck)
+            {
+                return Ok(null);
+            }
             string id = NewId("op");
             Data["operations"][id] = new JObject { ["gid"] = group["gid"], ["members"] = group["members"].DeepClone() };
             return Ok(id);

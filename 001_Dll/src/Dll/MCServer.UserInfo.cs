@@ -21,7 +21,7 @@ namespace MailChatControl
         /// <summary>
         /// 获取 ConfigHelper 中登录邮箱的用户信息，登录得到的密钥保存在其中
         /// </summary>
-        public MCUserInfo GetUserInfo()
+        private MCUserInfo GetUserInfo()
         {
             MCMail mail = ConfigHelper.Instance.Mail;
             if (mail == null)
