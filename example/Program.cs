@@ -49,6 +49,8 @@ namespace MailChatExample
             bool downloaded = server.ChatDownloadFile(fileKey, saved, null);
             Console.WriteLine("uploaded file key {0}; downloaded back: {1}, same content: {2}",
                 fileKey, downloaded, downloaded && File.ReadAllText(saved) == File.ReadAllText(file));
+            File.Delete(file);
+            File.Delete(saved);
             return 0;
         }
     }

@@ -17,6 +17,12 @@ namespace MailChatControl.Tests
             Directory.CreateDirectory(mstrFolder);
         }
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            Directory.Delete(mstrFolder, true);
+        }
+
         private string WriteFile(string strName, int inSize)
         {
             string path = Path.Combine(mstrFolder, strName);

@@ -55,7 +55,7 @@ namespace MailChatControl.Tests
             Assert.Equal(0, Server.AppSystemTime().Status);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Stub.Stop();
         }
