@@ -192,7 +192,9 @@ namespace MCServerStub
             JObject session = Data["sessions"][request["access_token"] ?? ""] as JObject;
             if (session == null || string.IsNullOrEmpty(request["userKey"]) || (string)session["userKey"] != request["userKey"])
             {
-                return Fail("未登录或登录已过期");
+                // 下载（fileKey）以状态码拒绝，不把错误当作文件内容
+                return request["fileKey"] == null ? Fail("未登录或登录已过期")
+                    : new Answer { Code = 403, Body = Encoding.UTF8.GetBytes("未登录或登录已过期"), ContentType = "text/plain; charset=utf-8" };
             }
             request.User = Account((string)session["email"]);
             return handler(request);
