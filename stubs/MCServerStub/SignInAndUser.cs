@@ -44,7 +44,11 @@ namespace MCServerStub
                 {
                     return Fail("authKey 无效");
                 }
-                session["userKey"] = Guid.NewGuid().ToString("N");
+                if (string.IsNullOrEmpty((string)session["userKey"]))
+                {
+                    // 第一次发给会话，之后答同一个
+                    session["userKey"] = Guid.NewGuid().ToString("N");
+                }
                 JObject user = Account((string)session["email"]);
                 return Ok(new JObject { ["userKey"] = session["userKey"], ["userName"] = user["name"], ["email"] = user["email"] });
             };

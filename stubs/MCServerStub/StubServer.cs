@@ -92,6 +92,7 @@ namespace MCServerStub
         public class Request
         {
             public string Path;
+            public bool IsGet;
             public Dictionary<string, string> Form = new Dictionary<string, string>();
             public byte[] File;
             public string FileName;
@@ -142,7 +143,8 @@ namespace MCServerStub
 
                     string target = head[0].Split(' ')[1];
                     int at = target.IndexOf("/MCServer/");
-                    Request request = new Request { Path = at < 0 ? "" : target.Substring(at + "/MCServer/".Length).Split('?')[0] };
+                    Request request = new Request { Path = at < 0 ? "" : target.Substring(at + "/MCServer/".Length).Split('?')[0], IsGet = head[0].StartsWith("GET ") };
+                    ParseForm(request.Form, target.Contains("?") ? target.Substring(target.IndexOf('?') + 1) : "");
                     headers.TryGetValue("content-type", out value);
                     if (value != null && value.StartsWith("multipart/form-data"))
                     {
@@ -187,6 +189,12 @@ namespace MCServerStub
             if (!mdicRoutes.TryGetValue(request.Path, out handler))
             {
                 return new Answer { Code = 404, Body = Encoding.UTF8.GetBytes("no such path: " + request.Path), ContentType = "text/plain" };
+            }
+
+            if (request.IsGet && handler == (Func<Request, Answer>)Transfer)
+            {
+                // 头像链接：GET 传输地址并带 ?fileKey=，没有会话字段
+                return handler(request);
             }
 
             JObject session = Data["sessions"][request["access_token"] ?? ""] as JObject;

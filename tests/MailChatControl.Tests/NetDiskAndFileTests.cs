@@ -94,9 +94,17 @@ namespace MailChatControl.Tests
                 Assert.Equal(Server.DefaultProgressTimeoutValue, Server.movTimeForUpdataHandle.Timeout);
             }
 
+            string avatar = WriteFile("avatar.png", 2000);
+            string link = "http://x6.zalviza.cn/MCServer/index1_upload/avatar.action?fileKey="
+                + Server.ChatUploadAvatar(avatar, null).ResultData.CheckGetValue("fileKey");
+            string savedAvatar = Path.Combine(mstrFolder, "avatar.saved");
+            Assert.True(Server.ChatDownloadAvatar(link, savedAvatar, new HttpRequestOut()));
+            Assert.Equal(File.ReadAllBytes(avatar), File.ReadAllBytes(savedAvatar));
+
             HttpRequestOut answer = new HttpRequestOut();
             Assert.False(Server.ChatDownloadFile("unknown", Path.Combine(mstrFolder, "none.bin"), answer));
             Assert.Equal(404, answer.StatusCode);
+            Assert.False(Server.ChatDownloadAvatar(link.Replace("fileKey=", "fileKey=unknown"), Path.Combine(mstrFolder, "none.png"), answer));
             Assert.Null(Server.ChatUploadImage("", null));
             Assert.False(Server.ChatDownloadAvatar("key", " ", null));
         }

@@ -38,6 +38,9 @@ namespace MailChatControl.Tests
             Assert.Equal(0, Server.ChatTopic().Status);
             Assert.Equal(userKey, Server.GetUserInfo_Cache().UserKey);
             Assert.Single(Stub.Data["sessions"].Children());
+
+            Assert.Equal(0, Server.UserAuthentication().Status);
+            Assert.Equal(0, Server.ChatTopic().Status);
         }
 
         [Fact]
