@@ -258,7 +258,7 @@ namespace MCServerStub
             };
             mdicRoutes["common_sso_deleteMessage.action"] = r =>
             {
-                JObject message = Visible(r.User).FirstOrDefault(m => (string)m["id"] == r["msgId"]);
+                JObject message = Visible(r.User).FirstOrDefault(m => (string)m["id"] == (r["msgId"] ?? r["jobId"]));
                 if (message == null)
                 {
                     return Fail("没有此消息");

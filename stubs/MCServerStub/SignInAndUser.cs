@@ -154,7 +154,7 @@ namespace MCServerStub
                 JObject mail = Mail(r.User, r["email"]);
                 return mail == null ? Fail("没有绑定此邮箱") : Ok(!(bool)mail["alwaysOffline"]);
             };
-            mdicRoutes["index1_auth_isValidUserName.action"] = r =>
+            mdicRoutes["common_appendEmail_setUserInfo4PCClient.action"] = r =>
             {
                 JObject mail = Mail(r.User, r["email"]);
                 if (mail == null)

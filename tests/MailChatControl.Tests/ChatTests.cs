@@ -73,10 +73,14 @@ namespace MailChatControl.Tests
             Assert.Equal(0, Server.ChatRecall(MCContactType.PrivateChat, LI, "m2").Status);
             Assert.Equal(1, Server.ChatRecall(MCContactType.PrivateChat, LI, "m1").Status);
             Assert.Equal(0, Server.UserChatDeleteMessage(true, WANG, "m10").Status);
-            Assert.Equal(1, Server.UserChatDeleteMessage(true, WANG, "m5").Status);
             Assert.Equal(0, Server.ChatDeleteMessage("", "m5").Status);
             Assert.Equal(1, Server.ChatDeleteMessage("", "m5").Status);
+            Assert.Equal(1, Server.UserChatDeleteMessage(true, WANG, "m5").Status);
             Assert.Equal(new[] { "m4", "m3", "m1" }, Ids(Server.ChatSearchAll("", 10).ResultData));
+
+            // deleted for the user only: the peer still has it
+            SignIn(WANG, "wang123");
+            Assert.Contains("m10", Ids(Server.ChatSearchAll("", 10).ResultData));
         }
 
         [Fact]

@@ -44,6 +44,16 @@ namespace MailChatControl.Tests
         }
 
         [Fact]
+        public void ACallBeforeTheAccountIsSetFailsWithoutThrowing()
+        {
+            ConfigHelper.Instance.UpdateMailInfo(null);
+
+            MCServerResult<MCGroup> result = Server.ChatCreateGroup(null, "group", new List<string> { LI });
+
+            Assert.Equal((int)MCServerResult.ENUM_SEVER_STATE.FAILD, result.Status);
+        }
+
+        [Fact]
         public void WrongPasswordOrMissingOABindingIsRefused()
         {
             MCServerResult wrong = Server.UserValidateEIS(ZHANG, "wrong");

@@ -1229,7 +1229,7 @@ namespace MailChatControl
             // 聊天类型: 1：私聊 2：讨论组 3：部门 4：项目组
             // 3 个人对个人的聊天;4个人对群组的聊天;1职能部门群聊 2项目组群聊 ;
 
-            int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_RECALL, dicParameter, null, null, Encoding.UTF8, out content);
+            int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_DELETE_MESSAGE, dicParameter, null, null, Encoding.UTF8, out content);
             if (code < 600)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
@@ -2460,6 +2460,7 @@ namespace MailChatControl
         {
             string content = null;
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
+            dicParameter["_type"] = _type.ToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_HAS, dicParameter, null, null, Encoding.UTF8, out content);
             if (code < 600)
@@ -2483,6 +2484,8 @@ namespace MailChatControl
         {
             string content = null;
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
+            dicParameter["_type"] = _type.ToString();
+            dicParameter["gid"] = gid;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_SETTING, dicParameter, null, null, Encoding.UTF8, out content);
             if (code < 600)
@@ -2528,7 +2531,7 @@ namespace MailChatControl
             dicParameter["reply"] = string.IsNullOrEmpty(mcmMail.Reply) ? "0" : "1";
             dicParameter["status"] = mcmMail.AlwaysOffline ? "0" : "1";
 
-            int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_VALID_USERNAME, dicParameter, null, null, Encoding.UTF8, out content);
+            int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_SET_USER, dicParameter, null, null, Encoding.UTF8, out content);
             if (code < 600)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
@@ -2829,19 +2832,19 @@ namespace MailChatControl
             if (string.IsNullOrWhiteSpace(mcUserInfo.DeviceKey))
             {
                 MCLog.Instance.Log("MailChatControl.MCServer.GetUserInfoParameter 未正确获取DeviceKey");
-                return null;
+                return dicParameter;
             }
 
             if (!is_auth && string.IsNullOrWhiteSpace(mcUserInfo.UserKey))
             {
                 MCLog.Instance.Log("MailChatControl.MCServer.GetUserInfoParameter 未正确获取UserKey");
-                return null;
+                return dicParameter;
             }
 
             if (!is_auth && string.IsNullOrWhiteSpace(mcUserInfo.AuthKey))
             {
                 MCLog.Instance.Log("MailChatControl.MCServer.GetUserInfoParameter 未正确获取AuthKey");
-                return null;
+                return dicParameter;
             }
 
             dicParameter["deviceKey"] = mcUserInfo.DeviceKey;
@@ -2921,7 +2924,7 @@ namespace MailChatControl
 
                 string fileName = "City_district_data.json";
                 //读取所有行数据
-                var datafile = File.OpenText(fileName).ReadToEnd();
+                var datafile = File.ReadAllText(fileName);
                 JObject cityData = JsonConvert.DeserializeObject<JObject>(datafile);
 
                 if (string.IsNullOrEmpty(province) && cityData["cityInfo"] != null && cityData["cityInfo"]["name"] != null)

@@ -217,6 +217,7 @@ namespace Tools
 
         private static int ReadResponse(HttpWebResponse response, Encoding encoding, out string content, HttpRequestOut hroOut)
         {
+            int code = (int)response.StatusCode;
             using (response)
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), encoding))
             {
@@ -225,10 +226,10 @@ namespace Tools
 
             if (hroOut != null)
             {
-                hroOut.StatusCode = (int)response.StatusCode;
+                hroOut.StatusCode = code;
                 hroOut.Content = content;
             }
-            return (int)response.StatusCode;
+            return code;
         }
 
         private static int NoResponse(Exception ex, out string content, HttpRequestOut hroOut)
