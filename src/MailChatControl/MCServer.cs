@@ -1082,7 +1082,7 @@ namespace MailChatControl
         }
         #endregion
 
-        #region 效应称对话
+        #region 聊天对话
         public MCServerResult ChatCreateHostory(string pid, string summary, List<string> message_list)
         {
             string content = null;
