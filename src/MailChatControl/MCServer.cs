@@ -200,7 +200,7 @@ namespace MailChatControl
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_GET_ALL, dicParameter, null, null, Encoding.UTF8, out content);
             string msg = null;
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -258,7 +258,7 @@ namespace MailChatControl
             dicParameter["onlydir"] = bitDirOnly.ToString().ToLower();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_GET_ALL, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -308,7 +308,7 @@ namespace MailChatControl
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(
                 NETDISK_RENAME,
                 dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -342,7 +342,7 @@ namespace MailChatControl
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(
                 NETDISK_DELETE, 
                 dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -374,7 +374,7 @@ namespace MailChatControl
             dicParameter["path"] = strFilePath;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_GET_FILE_INFO, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -408,7 +408,7 @@ namespace MailChatControl
             dicParameter["chunks"] = chunks.ToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_GET_UPLOAD_CHUNKS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -443,7 +443,7 @@ namespace MailChatControl
             dicParameter["md5"] = strFileMd5;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_GET_UPLOAD_INFO, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -475,7 +475,7 @@ namespace MailChatControl
             dicParameter["path"] = strPath;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_CREATE_PATH, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -506,7 +506,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_AUTO_LOGIN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -528,7 +528,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(NETDISK_IS_USER, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -552,7 +552,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
             dicParameter["domains"] = JsonConvert.SerializeObject(domains);
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_OFFICE_BEIAN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -600,7 +600,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_VERIFY_EIS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -624,7 +624,7 @@ namespace MailChatControl
             dicParameter["emailaccount"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(GET_EMAIL_PERMISSIONS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -666,7 +666,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(ASYNC_USER_VERIFY_EIS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -698,7 +698,7 @@ namespace MailChatControl
 
                 JObject jd = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(ASYNC_RESULT, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -725,7 +725,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter(true);
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_AUTH, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -746,7 +746,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_NEW_DEVICE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -767,7 +767,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter(true);
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_EMAILS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -785,7 +785,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
             dicParameter["email"] = strMail;
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_GET_MAIL_STATUS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -807,7 +807,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_OKR_LOGIN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -826,7 +826,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_PC_LOGIN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -858,7 +858,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_ADD_MAIL, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -881,7 +881,7 @@ namespace MailChatControl
             dicParameter["emailAccount"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_RESEND_AUTH, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -905,7 +905,7 @@ namespace MailChatControl
             dicParameter["emailpaasword"] = strPassword;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_VALIDATE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -927,7 +927,7 @@ namespace MailChatControl
             dicParameter["emailAccount"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_DEL_MAIL, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -950,7 +950,7 @@ namespace MailChatControl
             dicParameter["timestamp"] = dbTimestamp.ToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_EIS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -976,7 +976,7 @@ namespace MailChatControl
 
                 JObject jr = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_ASYNC_EIS, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -1007,7 +1007,7 @@ namespace MailChatControl
 
                 JObject jr = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_SYNC_ORG, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -1038,7 +1038,7 @@ namespace MailChatControl
 
                 JObject jr = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_ASYNC_PERSONAL_CONTACT, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -1069,7 +1069,7 @@ namespace MailChatControl
             dicParameter["avatar"] = strAvatarPath;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_SET_AVATAR, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1093,7 +1093,7 @@ namespace MailChatControl
             dicParameter["message_list"] = JsonConvert.SerializeObject(message_list);
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_CREATE_CHAT_HISTORY, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1113,7 +1113,7 @@ namespace MailChatControl
             dicParameter["history_id"] = history_id;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GET_CHAT_HISTORY, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1147,7 +1147,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_DELETE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1175,7 +1175,7 @@ namespace MailChatControl
             dicParameter["jobId"] = strMessageId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_RECALL, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1204,7 +1204,7 @@ namespace MailChatControl
             dicParameter["msgId"] = strMessageId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_DELETE_MESSAGE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1230,7 +1230,7 @@ namespace MailChatControl
             // 3 个人对个人的聊天;4个人对群组的聊天;1职能部门群聊 2项目组群聊 ;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_DELETE_MESSAGE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1255,7 +1255,7 @@ namespace MailChatControl
             // 3 个人对个人的聊天;4个人对群组的聊天;1职能部门群聊 2项目组群聊 ;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GET_SINGLE_MESSAGE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1296,7 +1296,7 @@ namespace MailChatControl
             // 3 个人对个人的聊天;4个人对群组的聊天;1职能部门群聊 2项目组群聊 ;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_RESET, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1319,7 +1319,7 @@ namespace MailChatControl
             dicParameter["time"] = lonTime.DoubleToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_CHATS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1351,7 +1351,7 @@ namespace MailChatControl
             dicParameter["rid"] = strId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_SET_TOP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1373,7 +1373,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_TOPICS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1395,7 +1395,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_USER_IM, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1440,7 +1440,7 @@ namespace MailChatControl
 
                 JObject joInfo = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_LOG, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -1486,7 +1486,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_LOG, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1507,7 +1507,7 @@ namespace MailChatControl
             dicParameter["count"] = inMaxCount.ToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_SEARCH_ALL, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1546,7 +1546,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_LOG_STATS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1590,7 +1590,7 @@ namespace MailChatControl
                     }
                 }),
                 out content, hroOut);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1664,7 +1664,7 @@ namespace MailChatControl
                     }
                 }),
                 out content, hroOut);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1738,7 +1738,7 @@ namespace MailChatControl
                     }
                 }),
                 out content, hroOut);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1798,7 +1798,7 @@ namespace MailChatControl
             dicParameter["time"] = dbTime.DoubleToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GROUPS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1827,7 +1827,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_INVITATIONS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1853,7 +1853,7 @@ namespace MailChatControl
             dicParameter["rid"] = transferTo;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_TRANSFER_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1881,7 +1881,7 @@ namespace MailChatControl
             dicParameter["remove"] = isRemove ? "y" : "n";
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GROUP_ADMIN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1905,7 +1905,7 @@ namespace MailChatControl
             dicParameter["mangers"] = JsonConvert.SerializeObject(admins);
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GROUP_UPDATE_ADMIN, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1934,7 +1934,7 @@ namespace MailChatControl
             // 3 个人对个人的聊天;4个人对群组的聊天;1职能部门群聊 2项目组群聊 ;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GET_NOTICES, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1976,7 +1976,7 @@ namespace MailChatControl
             dicParameter["uid"] = strReceiver;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_SEND_NOTICE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -1996,7 +1996,7 @@ namespace MailChatControl
             int unreadCount = 0;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GET_UNREAD_NOTICES_COUNT, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2024,7 +2024,7 @@ namespace MailChatControl
             bool result = false;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_READ_NOTICE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2053,7 +2053,7 @@ namespace MailChatControl
             dicParameter["key"] = strSettingKey;
             dicParameter["value"] = strSettingValue;
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GROUP_SETTING, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2079,7 +2079,7 @@ namespace MailChatControl
             dicParameter["gid"] = strGroupId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_BANNED_INFO, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2139,7 +2139,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_BANNED_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2162,7 +2162,7 @@ namespace MailChatControl
             dicParameter["id"] = strId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2188,7 +2188,7 @@ namespace MailChatControl
 
                 JObject jr = null;
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_CHECK_ASYNC, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -2262,7 +2262,7 @@ namespace MailChatControl
             }
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_CREATE_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2288,7 +2288,7 @@ namespace MailChatControl
             dicParameter["addlist"] = JsonConvert.SerializeObject(listMember);
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_ADD_MEMBER, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2320,7 +2320,7 @@ namespace MailChatControl
                 dicParameter.Add("removelist", JsonConvert.SerializeObject(listMember));
             }
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_REMOVE_MEMBER, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2346,7 +2346,7 @@ namespace MailChatControl
             dicParameter["name"] = strGroupName;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_RENAME_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2370,7 +2370,7 @@ namespace MailChatControl
             dicParameter["adminNotice"] = strGroupNotice;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_NOTICE_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2393,7 +2393,7 @@ namespace MailChatControl
             dicParameter["gid"] = strGroupId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_JOIN_GROUP, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2416,7 +2416,7 @@ namespace MailChatControl
             dicParameter["gid"] = strGroupId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_LEAVE_GROUPS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2438,7 +2438,7 @@ namespace MailChatControl
             dicParameter["gid"] = strGroupId;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(CHAT_DELETE_GROUPS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2463,7 +2463,7 @@ namespace MailChatControl
             dicParameter["_type"] = _type.ToString();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_HAS, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2488,7 +2488,7 @@ namespace MailChatControl
             dicParameter["gid"] = gid;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_SETTING, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2508,7 +2508,7 @@ namespace MailChatControl
             dicParameter["email"] = strEmail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_VALIDATE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2532,7 +2532,7 @@ namespace MailChatControl
             dicParameter["status"] = mcmMail.AlwaysOffline ? "0" : "1";
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(USER_SET_USER, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2556,7 +2556,7 @@ namespace MailChatControl
             dicParameter["email"] = strMail;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(MAIL_SETTING, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2582,7 +2582,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(OA_USER_CHECK, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2605,7 +2605,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(OA_HAS_BINDING, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2626,7 +2626,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(OA_CHECK_PARAMETER, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2667,7 +2667,7 @@ namespace MailChatControl
             dicParameter["object_user_id"] = user_id;
 
             int code_res = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(APP_LOG, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code_res < 600)
+            if (code_res < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code_res))
                 {
@@ -2688,7 +2688,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(APP_UPDATE, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2713,7 +2713,7 @@ namespace MailChatControl
             dicParameter["errorInfo"] = strError;
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(APP_REPORT, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
@@ -2736,7 +2736,7 @@ namespace MailChatControl
                 Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
                 int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(APP_SYSTEM_TIME, dicParameter, null, null, Encoding.UTF8, out content);
-                if (code < 600)
+                if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
                 {
                     if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                     {
@@ -2764,7 +2764,7 @@ namespace MailChatControl
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
             int code = Tools.HttpRequestTimelyTask.CreatePostHttpResponse(APP_CONFIG, dicParameter, null, null, Encoding.UTF8, out content);
-            if (code < 600)
+            if (code < HttpRequestTimelyTask.NO_RESPONSE_CODE)
             {
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {

@@ -18,7 +18,7 @@ namespace Tools
         /// <summary>
         /// 没有得到服务器响应时的状态码：600 + WebExceptionStatus
         /// </summary>
-        private const int NO_RESPONSE_CODE = 600;
+        public const int NO_RESPONSE_CODE = 600;
 
         private const int DEFAULT_TIMEOUT = 30000;
 
