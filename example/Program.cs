@@ -27,7 +27,7 @@ namespace MailChatExample
 
             MCServer server = MCServer.Instance;
             MCServerResult<long> time = server.AppSystemTime();
-            if (time.Status != 0)
+            if (time.Status != (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED)
             {
                 Console.WriteLine("sign-in failed: {0}", time.Message);
                 return 1;

@@ -2031,7 +2031,7 @@ namespace MailChatControl
                     JObject jResult = JObject.Parse(content);
                     if (jResult["status"].ToString() == "0")
                     {
-                        result = (ParseResult(jResult).Status == 0);
+                        result = (ParseResult(jResult).Status == (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED);
                     }
                     else
                     {
@@ -2588,7 +2588,7 @@ namespace MailChatControl
                 {
                     JObject jResult = JObject.Parse(content);
                     MCServerResult<JToken> msrrResult = ParseResult<JToken>(jResult);
-                    return msrrResult.Status == 0;
+                    return msrrResult.Status == (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED;
                 }
             }
 
@@ -2718,7 +2718,7 @@ namespace MailChatControl
                 if (HttpRequestTimelyTask.CheckRequestStatusCode(code))
                 {
                     JObject jResult = JObject.Parse(content);
-                    return ParseResult(jResult).Status == 0;
+                    return ParseResult(jResult).Status == (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED;
                 }
             }
 
@@ -2805,7 +2805,7 @@ namespace MailChatControl
 
                         var result = UserValidateEIS(strEmail, strPassword);
 
-                        if (result.Status == 0)
+                        if (result.Status == (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED)
                         {
                             MCConfig.Instance.ConfigHelper.UpdateMailInfo(mail);
 
@@ -2822,7 +2822,7 @@ namespace MailChatControl
                 if (string.IsNullOrWhiteSpace(mcUserInfo.UserKey) && !string.IsNullOrWhiteSpace(mcUserInfo.AuthKey) && !string.IsNullOrWhiteSpace(mcUserInfo.DeviceKey))
                 {
                     MCServerResult result = UserAuthentication();
-                    if (result.Status == 0 && !result.ResultData.IsNullOrEmpty())
+                    if (result.Status == (int)MCServerResult.ENUM_SEVER_STATE.SUCCEED && !result.ResultData.IsNullOrEmpty())
                     {
                         mcUserInfo.UserInfo = result.ResultData;
                     }
