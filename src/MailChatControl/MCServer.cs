@@ -1341,7 +1341,7 @@ namespace MailChatControl
             string content = null;
             Dictionary<string, string> dicParameter = GetUserInfoParameter();
 
-            int type = mcctType == MCContactType.PrivateChat ? (int)ChatType.PRIVATE_CHAT : ((int)ChatType.Normal);
+            int type = mcctType == MCContactType.PrivateChat ? (int)ChatType.PRIVATE_CHAT : (int)ChatType.Normal;
 
             int status = blnIsTop ? 1 : 0;
 
@@ -2248,8 +2248,6 @@ namespace MailChatControl
         /// <param name="isRename">是否用于更改原有群组成员</param>
         public MCServerResult<MCGroup> ChatCreateGroup(string strGroupId, string strName, List<string> listMember, bool isRename = false)
         {
-            MCServerResult<MCGroup> msrr = new MCServerResult<MCGroup>();
-
             string content = null;
             Dictionary<string, string> dicParameter = GetUserInfoParameter(true);
 
@@ -2888,17 +2886,11 @@ namespace MailChatControl
 
                     FuncDelegate<bool, string> funCheck = (jsonObject) =>
                       {
-                          string ip1 = "";
-                          string adress1 = "";
-
                           JObject jo = JObject.Parse(jsonObject);
                           if (jo != null)
                           {
-                              ip1 = (ip1 = jo.CheckGetValue("ip")) != null ? ip1 : "";
-                              adress1 = (adress1 = jo.CheckGetValue("address")) != null ? adress1 : "";
-
-                              list.Add(ip1);
-                              list.Add(adress1);
+                              list.Add(jo.CheckGetValue("ip") ?? "");
+                              list.Add(jo.CheckGetValue("address") ?? "");
 
                               return jo.CheckGetValue("ip") == null;
                           }
@@ -2932,15 +2924,12 @@ namespace MailChatControl
                     city = cityData["cityInfo"]["name"].ToString();
                 }
 
-                string citys;
                 if (cityData["city"] != null && !string.IsNullOrWhiteSpace(city))
                 {
-                    citys = cityData["city"].ToString();
-                    JObject cityJson = JsonConvert.DeserializeObject<JObject>(citys);
+                    JObject cityJson = JsonConvert.DeserializeObject<JObject>(cityData["city"].ToString());
                     if (cityJson[city] != null)
                     {
-                        string districtsMdl = cityJson[city].ToString();
-                        JObject districtJson = JsonConvert.DeserializeObject<JObject>(districtsMdl);
+                        JObject districtJson = JsonConvert.DeserializeObject<JObject>(cityJson[city].ToString());
                         if (districtJson["v"] != null)
                         {
                             city_code = districtJson["v"].ToString();
